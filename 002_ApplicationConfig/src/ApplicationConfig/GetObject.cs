@@ -1,0 +1,10 @@
+namespace ApplicationConfig
+{
+    public class GetObject
+    {
+        public static ITool GetToolObject()
+        {
+            return new PDFWatermark();
+        }
+    }
+}
