@@ -11,7 +11,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using ApplicationConfigs = ApplicationConfig.ApplicationConfig;
+using ApplicationConfigs = ApplicationConfig;
 namespace DocumentOprations.ViewModels
 {
     public class MainViewModel : ViewModelBase

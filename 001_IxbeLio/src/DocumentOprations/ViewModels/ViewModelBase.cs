@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using LicenseApi;
-using ApplicationConfigs = ApplicationConfig.ApplicationConfig;
+using ApplicationConfigs = ApplicationConfig;
 namespace DocumentOprations.ViewModels
 {
     public abstract class ViewModelBase : INotifyPropertyChanged

@@ -12,7 +12,7 @@ namespace DocumentOprations.ViewModels
         {
             get
             {
-                return ApplicationConfig.ApplicationConfig.GetObject.GetToolObject().GetToolName();
+                return ApplicationConfig.GetObject.GetToolObject().GetToolName();
             }
         }
         public ICommand FreeTrialCommand { get; }
@@ -36,7 +36,7 @@ namespace DocumentOprations.ViewModels
         }
         public string ToolNames
         {
-            get => ApplicationConfig.ApplicationConfig.GetObject.GetToolObject().GetToolName();
+            get => ApplicationConfig.GetObject.GetToolObject().GetToolName();
         }
         public bool ShowFreeTrialButton
         {

@@ -4,6 +4,7 @@ using DocumentOprations.Models;
 using System;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Media;
 using System.Windows.Controls;
 
 namespace Document_Viewer.Views
@@ -60,6 +61,14 @@ namespace Document_Viewer.Views
             catch (Exception)
             {
             }
+        }
+        private static T FindParent<T>(DependencyObject child) where T : DependencyObject
+        {
+            while (child != null && child is not T)
+            {
+                child = child is Visual ? VisualTreeHelper.GetParent(child) : LogicalTreeHelper.GetParent(child);
+            }
+            return child as T;
         }
     }
 }

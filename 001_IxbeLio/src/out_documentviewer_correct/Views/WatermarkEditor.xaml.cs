@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using BaseModule;
 using DocumentOprations.Models;
 using Document_Viewer.Models;
 using Document_Viewer.ViewModels;
