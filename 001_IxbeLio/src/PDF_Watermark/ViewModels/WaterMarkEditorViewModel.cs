@@ -295,7 +295,7 @@ namespace Document_Viewer.ViewModels
             }
         }
 
-        private void GenerateImageWatermarkFiles(IEnumerable<FileItem> filePaths, ImageWaterMarkViewModel settings, string outputPath, CancellationToken cancellationToken)
+        internal void GenerateImageWatermarkFiles(IEnumerable<FileItem> filePaths, ImageWaterMarkViewModel settings, string outputPath, CancellationToken cancellationToken)
         {
             foreach (var file in filePaths)
             {
@@ -663,7 +663,7 @@ namespace Document_Viewer.ViewModels
 
         #endregion
         #region ------ Watermark Generation For Text ------
-        private void GenerateWatermarkFiles(IEnumerable<FileItem> files, WatermarkSettings settings, string outputPath, CancellationToken cancellationToken)
+        internal void GenerateWatermarkFiles(IEnumerable<FileItem> files, WatermarkSettings settings, string outputPath, CancellationToken cancellationToken)
         {
             foreach (var file in files)
             {
@@ -1001,7 +1001,7 @@ namespace Document_Viewer.ViewModels
 
         #endregion
         #region ------ Watermark Generation For DateTime ------- 
-        private void GenerateDateTimeWatermarkFiles(IEnumerable<FileItem> filePaths, DateTimeWatermarkViewModel settings, string outputPath, CancellationToken cancellationToken)
+        internal void GenerateDateTimeWatermarkFiles(IEnumerable<FileItem> filePaths, DateTimeWatermarkViewModel settings, string outputPath, CancellationToken cancellationToken)
         {
             foreach (var file in filePaths)
             {

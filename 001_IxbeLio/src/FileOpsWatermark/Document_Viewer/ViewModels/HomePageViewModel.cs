@@ -601,13 +601,13 @@ namespace Document_Viewer.ViewModels
                 _logger.WriteLog("Error in ToggleExtension");
             }
         }
-        private bool IsSupportedFile(string path)
+        internal bool IsSupportedFile(string path)
         {
              
             var ext = Path.GetExtension(path).TrimStart('.').ToLowerInvariant();
             return _selectedExtensions.Contains(ext);
         }
-        private bool IsValidFile(string filePath, string? password = null)
+        internal bool IsValidFile(string filePath, string? password = null)
         {
             try
             {
@@ -924,7 +924,7 @@ namespace Document_Viewer.ViewModels
                 HideLoader();
             }
         }
-        private bool ValidatePassword(string filePath, string password)
+        internal bool ValidatePassword(string filePath, string password)
         {
             try
             {
@@ -952,7 +952,7 @@ namespace Document_Viewer.ViewModels
         }
 
 
-        private bool IsPasswordProtected(string filePath)
+        internal bool IsPasswordProtected(string filePath)
         {
             try
             {

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Document_Viewer.ViewModels;
+using DocumentOprations.Models;
+using Xunit;
+
+namespace PdfWatermark.Tests
+{
+    public class WatermarkTests : IDisposable
+    {
+        private const string DemoStamp = "Solrevo PDF Watermark";
+        private readonly TestFiles _files = new TestFiles();
+        private readonly WaterMarkEditorViewModel _editor;
+
+        public WatermarkTests()
+        {
+            _editor = new WaterMarkEditorViewModel(new ObservableCollection<FileItem>(), _files.Output);
+        }
+
+        public void Dispose() => _files.Dispose();
+
+        private static FileItem Item(string path, string password = null) => new FileItem { FilePath = path, Password = password, IsSelected = true };
+
+        private void GenerateText(string watermark, string pages, bool mosaic, params FileItem[] items)
+        {
+            _editor.TextWatermarkViewModel.WatermarkText = watermark;
+            _editor.TextWatermarkViewModel.AddWatermarkOn = pages;
+            _editor.TextWatermarkViewModel.Mosaic = mosaic;
+            _editor.GenerateWatermarkFiles(items, _editor.TextWatermarkViewModel.GetSettings(), _files.Output, CancellationToken.None);
+        }
+
+        [Fact]
+        public void TextWatermarkIsWrittenOnEveryPageWithTheDemoStamp()
+        {
+            GenerateText("CONFIDENTIAL", "All Pages", false, Item(_files.MakePdf("report.pdf", 2)));
+
+            var pages = TestFiles.ReadPages(Path.Combine(_files.Output, "report.pdf"));
+            Assert.Equal(2, pages.Count);
+            Assert.All(pages, p => Assert.Contains("CONFIDENTIAL", p.Text));
+            Assert.All(pages, p => Assert.Equal(3, TestFiles.Count(p.Text, DemoStamp)));
+        }
+
+        [Fact]
+        public void ImageWatermarkIsWrittenOnTheChosenPagesWithTheDemoStamp()
+        {
+            var image = _editor.ImageWaterMarkViewModel;
+            image.ImagePath = _files.MakePng("logo.png");
+            image.AddWatermarkOn = "First Page";
+
+            _editor.GenerateImageWatermarkFiles(new[] { Item(_files.MakePdf("report.pdf", 2)) }, image, _files.Output, CancellationToken.None);
+
+            var pages = TestFiles.ReadPages(Path.Combine(_files.Output, "report.pdf"));
+            Assert.Equal(new[] { 1, 0 }, pages.Select(p => p.Images));
+            Assert.All(pages, p => Assert.Contains(DemoStamp, p.Text));
+        }
+
+        [Fact]
+        public void DateTimeWatermarkStampsTodayInTheChosenFormat()
+        {
+            var date = _editor.DateTimeWatermarkViewModel;
+            date.DateFormat = "yyyy.MM.dd";
+
+            _editor.GenerateDateTimeWatermarkFiles(new[] { Item(_files.MakePdf("report.pdf", 1)) }, date, _files.Output, CancellationToken.None);
+
+            string text = TestFiles.ReadPages(Path.Combine(_files.Output, "report.pdf")).Single().Text;
+            Assert.Contains(DateTime.Now.ToString("yyyy.MM.dd"), text);
+            Assert.Contains(DemoStamp, text);
+        }
+
+        [Fact]
+        public void AnUnusableDateFormatFallsBackToDayMonthYear()
+        {
+            var date = _editor.DateTimeWatermarkViewModel;
+            date.DateFormat = "%";
+
+            _editor.GenerateDateTimeWatermarkFiles(new[] { Item(_files.MakePdf("report.pdf", 1)) }, date, _files.Output, CancellationToken.None);
+
+            Assert.Contains(DateTime.Now.ToString("dd-MM-yyyy"), TestFiles.ReadPages(Path.Combine(_files.Output, "report.pdf")).Single().Text);
+        }
+
+        [Theory]
+        [InlineData("First Page", new[] { true, false, false, false })]
+        [InlineData("Last Page", new[] { false, false, false, true })]
+        [InlineData("Odd Pages", new[] { true, false, true, false })]
+        [InlineData("Even Pages", new[] { false, true, false, true })]
+        public void TheWatermarkGoesOnTheChosenPages(string pages, bool[] expected)
+        {
+            GenerateText("CONFIDENTIAL", pages, false, Item(_files.MakePdf("report.pdf", 4)));
+
+            var read = TestFiles.ReadPages(Path.Combine(_files.Output, "report.pdf"));
+            Assert.Equal(expected, read.Select(p => p.Text.Contains("CONFIDENTIAL")));
+        }
+
+        [Fact]
+        public void MosaicRepeatsTheTextAcrossThePage()
+        {
+            GenerateText("SECRET", "All Pages", true, Item(_files.MakePdf("report.pdf", 1)));
+
+            Assert.True(TestFiles.Count(TestFiles.ReadPages(Path.Combine(_files.Output, "report.pdf")).Single().Text, "SECRET") > 10);
+        }
+
+        [Fact]
+        public void AnExistingOutputNameGetsANumber()
+        {
+            File.WriteAllText(Path.Combine(_files.Output, "report.pdf"), "earlier output");
+
+            GenerateText("CONFIDENTIAL", "All Pages", false, Item(_files.MakePdf("report.pdf", 1)));
+
+            Assert.Equal("earlier output", File.ReadAllText(Path.Combine(_files.Output, "report.pdf")));
+            Assert.Contains("CONFIDENTIAL", TestFiles.ReadPages(Path.Combine(_files.Output, "report (1).pdf")).Single().Text);
+        }
+
+        [Fact]
+        public void AProtectedFileOpensWithItsPasswordAndAWrongPasswordSkipsOnlyThatFile()
+        {
+            string locked = _files.MakePdf("locked.pdf", 1, "secret");
+            string wrong = _files.MakePdf("wrong.pdf", 1, "secret");
+            string plain = _files.MakePdf("plain.pdf", 1);
+
+            GenerateText("CONFIDENTIAL", "All Pages", false, Item(locked, "secret"), Item(wrong, "guess"), Item(plain));
+
+            Assert.Contains("CONFIDENTIAL", TestFiles.ReadPages(Path.Combine(_files.Output, "locked.pdf"), "secret").Single().Text);
+            Assert.False(File.Exists(Path.Combine(_files.Output, "wrong.pdf")));
+            Assert.Contains("CONFIDENTIAL", TestFiles.ReadPages(Path.Combine(_files.Output, "plain.pdf")).Single().Text);
+        }
+
+        [Fact]
+        public void ACancelledRunStopsBeforeWritingAnything()
+        {
+            _editor.TextWatermarkViewModel.WatermarkText = "CONFIDENTIAL";
+            var items = new[] { Item(_files.MakePdf("report.pdf", 1)) };
+
+            Assert.Throws<OperationCanceledException>(() =>
+                _editor.GenerateWatermarkFiles(items, _editor.TextWatermarkViewModel.GetSettings(), _files.Output, new CancellationToken(true)));
+            Assert.Empty(Directory.GetFiles(_files.Output));
+        }
+    }
+}
