@@ -1,3 +1,4 @@
+using DocumentOprations.Services;
 using System.Windows;
 
 namespace DocumentOprations
@@ -7,5 +8,10 @@ namespace DocumentOprations
     /// </summary>
     public partial class App : System.Windows.Application
     {
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            ApplicationErrorHandler.Initialize();
+            base.OnStartup(e);
+        }
     }
 }
