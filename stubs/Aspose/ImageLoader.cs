@@ -9,11 +9,16 @@ namespace Aspose.Pdf
 {
     internal static class ImageLoader
     {
+        public static (int Width, int Height) Size(string fileName)
+        {
+            using SKCodec codec = SKCodec.Create(fileName) ?? throw NotAnImage(fileName);
+            return (codec.Info.Width, codec.Info.Height);
+        }
+
         public static XImage Load(string fileName, double opacity)
         {
-            using SKBitmap source = SKBitmap.Decode(fileName)
-                ?? throw new InvalidDataException($"'{fileName}' is not a readable image.");
-            using var target = new SKBitmap(source.Width, source.Height, SKColorType.Rgba8888, SKAlphaType.Unpremul);
+            using SKBitmap source = SKBitmap.Decode(fileName) ?? throw NotAnImage(fileName);
+            using var target = new SKBitmap(source.Width, source.Height);
             using (SKImage image = SKImage.FromBitmap(source))
             using (var canvas = new SKCanvas(target))
             using (var paint = new SKPaint { Color = SKColors.White.WithAlpha((byte)Math.Round(Math.Clamp(opacity, 0, 1) * 255)) })
@@ -23,6 +28,11 @@ namespace Aspose.Pdf
             }
             using SKData png = target.Encode(SKEncodedImageFormat.Png, 100);
             return XImage.FromStream(new MemoryStream(png.ToArray()));
+        }
+
+        private static InvalidDataException NotAnImage(string fileName)
+        {
+            return new InvalidDataException($"'{fileName}' is not a readable image.");
         }
     }
 }

@@ -267,13 +267,11 @@ namespace Aspose.Pdf
     {
         private readonly string _fileName;
 
-        /// <summary>Width and Height start as the image's size in points; setting them scales it.</summary>
+        /// <summary>Width and Height start as the image's size in points (a pixel a point); setting them scales it.</summary>
         public ImageStamp(string fileName)
         {
             _fileName = fileName;
-            using XImage image = ImageLoader.Load(fileName, 1);
-            Width = image.PointWidth;
-            Height = image.PointHeight;
+            (Width, Height) = ImageLoader.Size(fileName);
         }
 
         public override double Width { get; set; }

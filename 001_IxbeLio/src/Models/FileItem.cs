@@ -1,9 +1,9 @@
-using System.ComponentModel;
+using DocumentOprations.ViewModels;
 using System.IO;
 
 namespace DocumentOprations.Models
 {
-    public class FileItem : INotifyPropertyChanged
+    public class FileItem : ViewModelBase
     {
         private bool _isSelected;
 
@@ -15,21 +15,7 @@ namespace DocumentOprations.Models
         public bool IsSelected
         {
             get => _isSelected;
-            set
-            {
-                if (_isSelected != value)
-                {
-                    _isSelected = value;
-                    OnPropertyChanged(nameof(IsSelected));
-                }
-            }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void OnPropertyChanged(string propertyName)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            set => SetProperty(ref _isSelected, value);
         }
     }
 }
