@@ -15,12 +15,19 @@ namespace PdfWatermark.Tests
 
         public string Output => Directory.CreateDirectory(Path.Combine(Folder, "out")).FullName;
 
-        public string MakePdf(string name, int pages, string password = null)
+        /// <summary>A PDF of blank A4 pages, or of pages that carry their own text.</summary>
+        public string MakePdf(string name, int pages, string password = null, string pageText = null)
         {
             var document = new PdfSharp.Pdf.PdfDocument();
             for (int i = 0; i < pages; i++)
             {
-                document.AddPage();
+                var page = document.AddPage();
+                if (pageText != null)
+                {
+                    using var graphics = XGraphics.FromPdfPage(page);
+                    string family = Aspose.Pdf.Text.FontRepository.FindFont("Helvetica").FontName;
+                    graphics.DrawString(pageText, new XFont(family, 20), XBrushes.Black, 100, 400);
+                }
             }
             if (password != null)
             {
@@ -31,9 +38,9 @@ namespace PdfWatermark.Tests
             return path;
         }
 
-        public string MakePng(string name)
+        public string MakePng(string name, int width = 80, int height = 40)
         {
-            using var bitmap = new SKBitmap(80, 40);
+            using var bitmap = new SKBitmap(width, height);
             bitmap.Erase(SKColors.Red);
             string path = Path.Combine(Folder, name);
             File.WriteAllBytes(path, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());

@@ -94,6 +94,53 @@ namespace PdfWatermark.Tests
             Assert.Equal(expected, read.Select(p => p.Text.Contains("CONFIDENTIAL")));
         }
 
+        [Theory]
+        [InlineData("Over The PDF Text", false)]
+        [InlineData("Under The PDF Text", true)]
+        public void TheLayerPutsTheWatermarkOverOrUnderThePageText(string layer, bool under)
+        {
+            _editor.TextWatermarkViewModel.Layer = layer;
+            GenerateText("CONFIDENTIAL", "All Pages", false, Item(_files.MakePdf("report.pdf", 1, pageText: "BODY")));
+
+            string text = TestFiles.ReadPages(Path.Combine(_files.Output, "report.pdf")).Single().Text;
+            Assert.Equal(under, text.IndexOf("CONFIDENTIAL") < text.IndexOf("BODY"));
+        }
+
+        [Fact]
+        public void TheWatermarkSitsAtTheChosenDistanceFromTheChosenEdges()
+        {
+            var text = _editor.TextWatermarkViewModel;
+            text.Rotation = "None";
+            text.HorizontalFrom = "Right";
+            text.VerticalFrom = "Bottom";
+            text.HorizontalDistance = 40;
+            text.VerticalDistance = 60;
+            GenerateText("XYZ", "All Pages", false, Item(_files.MakePdf("report.pdf", 1)));
+
+            using var document = UglyToad.PdfPig.PdfDocument.Open(Path.Combine(_files.Output, "report.pdf"));
+            var letters = document.GetPage(1).Letters.Where(l => "XYZ".Contains(l.Value)).ToList();
+            Assert.Equal(3, letters.Count);
+            Assert.InRange(letters.Max(l => l.GlyphRectangle.Right), 595 - 40 - 3, 595 - 40);
+            Assert.InRange(letters.Min(l => l.GlyphRectangle.Bottom), 60, 60 + 10);
+        }
+
+        [Theory]
+        [InlineData(true, 595 - 2 * 20)]
+        [InlineData(false, 595 * 0.3)]
+        public void AnImageIsScaledToThePageOrToAtMostAThirdOfIt(bool scaleToPage, double width)
+        {
+            var image = _editor.ImageWaterMarkViewModel;
+            image.ImagePath = _files.MakePng("logo.png", 800, 400);
+            image.ImageScale = scaleToPage;
+
+            _editor.GenerateImageWatermarkFiles(new[] { Item(_files.MakePdf("report.pdf", 1)) }, image, _files.Output, CancellationToken.None);
+
+            using var document = UglyToad.PdfPig.PdfDocument.Open(Path.Combine(_files.Output, "report.pdf"));
+            var bounds = document.GetPage(1).GetImages().Single().Bounds;
+            Assert.Equal(width, bounds.Width, 1);
+            Assert.Equal(width / 2, bounds.Height, 1);
+        }
+
         [Fact]
         public void MosaicRepeatsTheTextAcrossThePage()
         {
