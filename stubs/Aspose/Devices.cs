@@ -10,11 +10,10 @@ namespace Aspose.Pdf.Devices
         public Resolution(int value)
         {
             X = value;
-            Y = value;
         }
 
+        /// <summary>Dots per inch, the same across and down.</summary>
         public int X { get; }
-        public int Y { get; }
     }
 
     public class PngDevice

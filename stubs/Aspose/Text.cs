@@ -3,7 +3,6 @@
 // folders on Linux), read by SystemFontResolver and handed to PDFsharp.
 using System;
 using PdfSharp.Drawing;
-using PdfSharp.Fonts;
 
 namespace Aspose.Pdf.Text
 {
