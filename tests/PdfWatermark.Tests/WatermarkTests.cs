@@ -167,11 +167,50 @@ namespace PdfWatermark.Tests
             string wrong = _files.MakePdf("wrong.pdf", 1, "secret");
             string plain = _files.MakePdf("plain.pdf", 1);
 
-            GenerateText("CONFIDENTIAL", "All Pages", false, Item(locked, "secret"), Item(wrong, "guess"), Item(plain));
-
+            var error = Assert.ThrowsAny<Exception>(() => GenerateText("CONFIDENTIAL", "All Pages", false, Item(locked, "secret"), Item(wrong, "guess"), Item(plain)));
+            Assert.Contains("wrong.pdf", error.Message);
             Assert.Contains("CONFIDENTIAL", TestFiles.ReadPages(Path.Combine(_files.Output, "locked.pdf"), "secret").Single().Text);
             Assert.False(File.Exists(Path.Combine(_files.Output, "wrong.pdf")));
             Assert.Contains("CONFIDENTIAL", TestFiles.ReadPages(Path.Combine(_files.Output, "plain.pdf")).Single().Text);
+        }
+
+        [Fact]
+        public void AFileThatCannotBeWatermarkedIsReportedAndNotSaved()
+        {
+            var image = _editor.ImageWaterMarkViewModel;
+            image.ImagePath = _files.MakePng("logo.png");
+            byte[] damaged = File.ReadAllBytes(image.ImagePath);
+            Array.Fill(damaged, (byte)0xFF, System.Text.Encoding.ASCII.GetString(damaged).IndexOf("IDAT") + 6, 4);
+            File.WriteAllBytes(image.ImagePath, damaged);
+
+            Assert.Contains("report.pdf", Assert.ThrowsAny<Exception>(() =>
+                _editor.GenerateImageWatermarkFiles(new[] { Item(_files.MakePdf("report.pdf", 1)) }, image, _files.Output, CancellationToken.None)).Message);
+            Assert.Contains("locked.pdf", Assert.ThrowsAny<Exception>(() =>
+                _editor.GenerateDateTimeWatermarkFiles(new[] { Item(_files.MakePdf("locked.pdf", 1, "secret"), "guess") }, _editor.DateTimeWatermarkViewModel, _files.Output, CancellationToken.None)).Message);
+            Assert.Empty(Directory.GetFiles(_files.Output));
+        }
+
+        [Fact]
+        public void RotationNoneLeavesTheWatermarkUprightWhateverAngleIsLeftTyped()
+        {
+            var text = _editor.TextWatermarkViewModel;
+            var image = _editor.ImageWaterMarkViewModel;
+            var date = _editor.DateTimeWatermarkViewModel;
+            text.Rotation = image.Rotation = date.Rotation = "None";
+            text.RotationValue = image.RotationValue = date.RotationValue = 45;
+            image.ImagePath = _files.MakePng("logo.png");
+            date.DateFormat = "yyyy";
+
+            GenerateText("XYZ", "All Pages", false, Item(_files.MakePdf("text.pdf", 1)));
+            _editor.GenerateImageWatermarkFiles(new[] { Item(_files.MakePdf("image.pdf", 1)) }, image, _files.Output, CancellationToken.None);
+            _editor.GenerateDateTimeWatermarkFiles(new[] { Item(_files.MakePdf("date.pdf", 1)) }, date, _files.Output, CancellationToken.None);
+
+            using var textPdf = UglyToad.PdfPig.PdfDocument.Open(Path.Combine(_files.Output, "text.pdf"));
+            using var imagePdf = UglyToad.PdfPig.PdfDocument.Open(Path.Combine(_files.Output, "image.pdf"));
+            using var datePdf = UglyToad.PdfPig.PdfDocument.Open(Path.Combine(_files.Output, "date.pdf"));
+            Assert.All(textPdf.GetPage(1).Letters.Where(l => "XYZ".Contains(l.Value)), l => Assert.Equal(0, l.GlyphRectangle.Rotation, 1));
+            Assert.Equal(0, imagePdf.GetPage(1).GetImages().Single().Bounds.Rotation, 1);
+            Assert.All(datePdf.GetPage(1).Letters.Where(l => char.IsDigit(l.Value[0])), l => Assert.Equal(0, l.GlyphRectangle.Rotation, 1));
         }
 
         [Fact]

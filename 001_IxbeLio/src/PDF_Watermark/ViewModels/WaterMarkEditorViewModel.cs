@@ -292,11 +292,16 @@ namespace Document_Viewer.ViewModels
             {
                 progressWindow?.Close();
                 logger.WriteLog(ex.ToString());
+                MessageBox.Show(ex.Message,
+                    ApplicationConfig.GetObject.GetToolObject().GetToolName(),
+                    MessageBoxButton.OK,
+                    MessageBoxImage.Error);
             }
         }
 
         internal void GenerateImageWatermarkFiles(IEnumerable<FileItem> filePaths, ImageWaterMarkViewModel settings, string outputPath, CancellationToken cancellationToken)
         {
+            var failedFiles = new List<string>();
             foreach (var file in filePaths)
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -341,8 +346,11 @@ namespace Document_Viewer.ViewModels
                 catch (Exception ex)
                 {
                     logger.WriteLog(ex.ToString());
+                    failedFiles.Add(Path.GetFileName(filePath));
                 }
             }
+            if (failedFiles.Count > 0)
+                throw new Exception("Watermark could not be added to: " + string.Join(", ", failedFiles));
         }
 
         private ImageStamp CreateImageWatermark(ImageWaterMarkViewModel settings)
@@ -382,6 +390,7 @@ namespace Document_Viewer.ViewModels
                 if (settings.Rotation == "None")
                 {
                     settings.RotationValue = 0;
+                    stamp.RotateAngle = 0;
                 }
                 ConfigureImageSize(stamp, document.Pages[1], settings);
                 ConfigureImagePosition(stamp, settings);
@@ -427,6 +436,7 @@ namespace Document_Viewer.ViewModels
             catch (Exception ex)
             {
                 logger.WriteLog(ex.ToString());
+                throw;
             }
         }
 
@@ -665,6 +675,7 @@ namespace Document_Viewer.ViewModels
         #region ------ Watermark Generation For Text ------
         internal void GenerateWatermarkFiles(IEnumerable<FileItem> files, WatermarkSettings settings, string outputPath, CancellationToken cancellationToken)
         {
+            var failedFiles = new List<string>();
             foreach (var file in files)
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -708,8 +719,11 @@ namespace Document_Viewer.ViewModels
                 catch (Exception ex)
                 {
                     logger.WriteLog(ex.ToString());
+                    failedFiles.Add(Path.GetFileName(filePath));
                 }
             }
+            if (failedFiles.Count > 0)
+                throw new Exception("Watermark could not be added to: " + string.Join(", ", failedFiles));
         }
 
         private TextStamp CreateTextWatermark(WatermarkSettings settings)
@@ -784,6 +798,7 @@ namespace Document_Viewer.ViewModels
                 if (settings.Rotation == "None")
                 {
                     settings.RotationValue = 0;
+                    stamp.RotateAngle = 0;
                 }
                 ConfigurePosition(stamp, settings);
 
@@ -1003,6 +1018,7 @@ namespace Document_Viewer.ViewModels
         #region ------ Watermark Generation For DateTime ------- 
         internal void GenerateDateTimeWatermarkFiles(IEnumerable<FileItem> filePaths, DateTimeWatermarkViewModel settings, string outputPath, CancellationToken cancellationToken)
         {
+            var failedFiles = new List<string>();
             foreach (var file in filePaths)
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -1052,8 +1068,11 @@ namespace Document_Viewer.ViewModels
                 catch (Exception ex)
                 {
                     logger.WriteLog(ex.ToString());
+                    failedFiles.Add(Path.GetFileName(filePath));
                 }
             }
+            if (failedFiles.Count > 0)
+                throw new Exception("Watermark could not be added to: " + string.Join(", ", failedFiles));
         }
 
         private TextStamp CreateDateTimeWatermark(DateTimeWatermarkViewModel settings)
@@ -1140,6 +1159,7 @@ namespace Document_Viewer.ViewModels
                 if (settings.Rotation == "None")
                 {
                     settings.RotationValue = 0;
+                    stamp.RotateAngle = 0;
                 }
                 ConfigureDateTimePosition(stamp, settings, cancellationToken);
                 if (settings.Mosaic)
@@ -1186,6 +1206,7 @@ namespace Document_Viewer.ViewModels
             catch (Exception ex)
             {
                 logger.WriteLog(ex.ToString());
+                throw;
             }
         }
 
