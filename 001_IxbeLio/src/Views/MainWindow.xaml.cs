@@ -112,6 +112,7 @@ namespace DocumentOprations.Views
             }
             catch
             {
+                throw;
             }
         }
 
@@ -348,13 +349,14 @@ p{{color:#555;}}
             {
 
                 // 1) Open PDF on background thread (NOT UI)
-                await Task.Run(() =>
+                var pdfDoc = await Task.Run(() =>
                 {
                     token.ThrowIfCancellationRequested();
-                    _activePdfDoc = new Aspose.Pdf.Document(path);
+                    return new Aspose.Pdf.Document(path);
                 }, token);
 
-                if (token.IsCancellationRequested) return;
+                if (token.IsCancellationRequested) { pdfDoc.Dispose(); return; }
+                _activePdfDoc = pdfDoc;
 
                 _lazyDocKind = "pdf";
                 _lazyTotalPages = _activePdfDoc.Pages.Count;

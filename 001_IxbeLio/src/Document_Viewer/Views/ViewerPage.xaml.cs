@@ -178,6 +178,7 @@ namespace Document_Viewer.Views
             catch
             {
                 _logger.WriteLog("[ERROR]:ViewerPage Initialization Failed");
+                throw;
             }
         }
 
@@ -2003,6 +2004,7 @@ html,body
             catch (Exception ex)
             {
                 _logger.WriteLog($"RenderNextPdfPageBatchAsync Error: {ex}");
+                _lazyPageCursor = Math.Min(_lazyTotalPages, _lazyPageCursor + batchSize);
                 return "";
             }
             finally

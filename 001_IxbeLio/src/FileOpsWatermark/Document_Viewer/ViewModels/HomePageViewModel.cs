@@ -638,7 +638,7 @@ namespace Document_Viewer.ViewModels
             {
                 _logger.WriteLog("is in looked file   ");
 
-                using (var stream = File.Open(filePath, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                using (var stream = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.None))
                 {
                     stream.Close();
                 }
@@ -1041,7 +1041,7 @@ namespace Document_Viewer.ViewModels
                 var files = Directory.EnumerateFiles(
                                  dialog.SelectedPath,
                                  "*.*",
-                                 SearchOption.AllDirectories).ToList();
+                                 SearchOption.AllDirectories).Where(IsSupportedFile).ToList();
 
                 if (files.Count == 0)
                 {
