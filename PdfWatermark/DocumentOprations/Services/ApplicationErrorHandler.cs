@@ -39,11 +39,11 @@ using System.Windows;
                         e.SetObserved(); // Prevent crash
                     };
 
-                    _logger.WriteLog("[INIT] Global exception handlers registered", 45, "Initialize");
+                    _logger.WriteLog("[INIT] Global exception handlers registered");
                 }
                 catch (Exception ex)
                 {
-                    _logger.WriteLog($"[CRITICAL] Failed to initialize error handler: {ex.Message}", 49, "Initialize");
+                    _logger.WriteLog($"[CRITICAL] Failed to initialize error handler: {ex.Message}");
                 }
             }
 
@@ -61,7 +61,7 @@ using System.Windows;
                     string errorDetails = FormatException(context, exception);
 
                     // Log to file
-                    _logger.WriteLog(errorDetails, 63, "HandleUnhandledException");
+                    _logger.WriteLog(errorDetails);
 
                     // Show user-friendly message
                     try
@@ -80,7 +80,7 @@ using System.Windows;
                     // Last resort: try to log the handler failure
                     try
                     {
-                        _logger.WriteLog($"[CRITICAL] Error in exception handler: {ex.Message}", 84, "HandleUnhandledException");
+                        _logger.WriteLog($"[CRITICAL] Error in exception handler: {ex.Message}");
                     }
                     catch { }
                 }

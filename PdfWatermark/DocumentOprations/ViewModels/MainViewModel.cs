@@ -11,7 +11,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using ApplicationConfigs = ApplicationConfig;
 namespace DocumentOprations.ViewModels
 {
     public class MainViewModel : ViewModelBase
@@ -22,7 +21,7 @@ namespace DocumentOprations.ViewModels
         {
             get
             {
-                return ApplicationConfigs.GetObject.GetToolObject().GetToolName();
+                return ApplicationConfig.GetObject.GetToolObject().GetToolName();
             }
         }
         public ObservableCollection<FileItem> File { get; }
@@ -34,7 +33,6 @@ namespace DocumentOprations.ViewModels
             try
             {
                 m_ToolVersion = toolVersion;
-                int implementation = ApplicationConfigs.GetObject.GetToolObject().GetToolIndex();
                 visible = true;
                 OutputFolder = outputfolder;
                 _logger = new LogGenerator("MainwindowVm");
@@ -58,7 +56,7 @@ namespace DocumentOprations.ViewModels
             }
             catch (Exception ex)
             {
-                _logger.WriteLog("Error in MainViewModel constructor: " + ex.Message, 109, ".ctor");
+                _logger.WriteLog("Error in MainViewModel constructor: " + ex.Message);
             }
         }
         private void ToggleSelectAllVisible()
@@ -80,7 +78,7 @@ namespace DocumentOprations.ViewModels
             }
             catch (Exception ex)
             {
-                _logger.WriteLog("Error in ToggleSelectAllVisible: " + ex.Message, 139, "ToggleSelectAllVisible");
+                _logger.WriteLog("Error in ToggleSelectAllVisible: " + ex.Message);
             }
         }
 
@@ -162,7 +160,7 @@ namespace DocumentOprations.ViewModels
                 // Show confirmation dialog
                 var result = MessageBox.Show(
                     "Are you sure you want to go back to the Home page?",
-                    ApplicationConfigs.GetObject.GetToolObject().GetToolName(),
+                    ApplicationConfig.GetObject.GetToolObject().GetToolName(),
                     MessageBoxButton.YesNo,
                     MessageBoxImage.Question);
 
@@ -228,7 +226,7 @@ namespace DocumentOprations.ViewModels
             }
             catch (Exception ex)
             {
-                _logger.WriteLog("Error in UpdateSelectedPaths: " + ex.Message, 294, "UpdateSelectedPaths");
+                _logger.WriteLog("Error in UpdateSelectedPaths: " + ex.Message);
             }
         }
 
@@ -244,7 +242,7 @@ namespace DocumentOprations.ViewModels
             }
             catch (Exception ex)
             {
-                _logger.WriteLog("Error in FileItem_PropertyChanged: " + ex.Message, 311, "FileItem_PropertyChanged");
+                _logger.WriteLog("Error in FileItem_PropertyChanged: " + ex.Message);
             }
         }
 
@@ -261,7 +259,7 @@ namespace DocumentOprations.ViewModels
                 {
                     MessageBox.Show(
                         "Please select at least one file.",
-                        ApplicationConfigs.GetObject.GetToolObject().GetToolName(),
+                        ApplicationConfig.GetObject.GetToolObject().GetToolName(),
                         MessageBoxButton.OK,
                         MessageBoxImage.Warning);
                     return;
@@ -272,7 +270,7 @@ namespace DocumentOprations.ViewModels
             }
             catch (Exception ex)
             {
-                _logger.WriteLog("Error in RemoveSelected: " + ex.Message, 340, "RemoveSelected");
+                _logger.WriteLog("Error in RemoveSelected: " + ex.Message);
             }
         }
 
@@ -303,7 +301,7 @@ namespace DocumentOprations.ViewModels
             }
             catch (Exception ex)
             {
-                _logger.WriteLog("Error in UpdateIsAllSelectedState: " + ex.Message, 373, "UpdateIsAllSelectedState");
+                _logger.WriteLog("Error in UpdateIsAllSelectedState: " + ex.Message);
             }
         }
         // ---------------------------
@@ -318,7 +316,7 @@ namespace DocumentOprations.ViewModels
                 {
                     MessageBox.Show(
                         "Please select at least one file.",
-                        ApplicationConfigs.GetObject.GetToolObject().GetToolName(),
+                        ApplicationConfig.GetObject.GetToolObject().GetToolName(),
                         MessageBoxButton.OK,
                         MessageBoxImage.Information);
                     return;
@@ -336,8 +334,7 @@ namespace DocumentOprations.ViewModels
                     if (window.WindowState == WindowState.Minimized)
                         window.WindowState = WindowState.Normal;
 
-                    ObservableCollection<FileItem> selectedFiles1 = new ObservableCollection<FileItem>(selectedFiles);
-                    window.OpenPage(new Document_Viewer.Views.WatermarkEditor(selectedFiles1, OutputFolder));
+                    window.OpenPage(new Document_Viewer.Views.WatermarkEditor(new ObservableCollection<FileItem>(selectedFiles), OutputFolder));
                     window.Activate();
                     window.Topmost = true;  // Bring to front briefly
                     window.Topmost = false;
@@ -346,10 +343,10 @@ namespace DocumentOprations.ViewModels
             catch (Exception ex)
             {
                 MessageBox.Show("Something went wrong.",
-                        ApplicationConfigs.GetObject.GetToolObject().GetToolName(),
+                        ApplicationConfig.GetObject.GetToolObject().GetToolName(),
                         MessageBoxButton.OK,
                         MessageBoxImage.Information);
-                _logger.WriteLog("Error in OpenConverterPage: " + ex.ToString(), 440, "OpenConverterPage");
+                _logger.WriteLog("Error in OpenConverterPage: " + ex.ToString());
             }
         }
         private readonly string OutputFolder;

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
 using LicenseApi;
-using ApplicationConfigs = ApplicationConfig;
 namespace DocumentOprations.ViewModels
 {
     public abstract class ViewModelBase : INotifyPropertyChanged

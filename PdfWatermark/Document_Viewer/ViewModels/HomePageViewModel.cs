@@ -23,7 +23,6 @@ using System.Windows.Input;
 using Aspose.Pdf;
 using MessageBox = System.Windows.MessageBox;
 using ProgramMainWindow = Document_Viewer.Views.ProgramMainWindow;
-using folderbrowseer = System.Windows.Forms;
 
 
 namespace Document_Viewer.ViewModels
@@ -235,16 +234,16 @@ namespace Document_Viewer.ViewModels
         private ToolVersion m_ToolVersion;
 
    
-        private bool _isRootVisible = true;
+        private bool _isRootEnabled = true;
 
         public bool IsRootEnabled
         {
-            get => _isRootVisible;
+            get => _isRootEnabled;
             set
             {
-                if (_isRootVisible != value)
+                if (_isRootEnabled != value)
                 {
-                    _isRootVisible = value;
+                    _isRootEnabled = value;
                     OnPropertyChanged(nameof(IsRootEnabled));
                 }
             }
@@ -415,11 +414,11 @@ namespace Document_Viewer.ViewModels
         {
             try
             {
-                using var dialog = new folderbrowseer.FolderBrowserDialog();
+                using var dialog = new System.Windows.Forms.FolderBrowserDialog();
                 dialog.Description = "Select Output Folder";
                 dialog.UseDescriptionForTitle = true;
 
-                if (dialog.ShowDialog() == folderbrowseer.DialogResult.OK)
+                if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     OutputFolder = dialog.SelectedPath;
                 }
@@ -493,11 +492,10 @@ namespace Document_Viewer.ViewModels
             try
             {
                 Categories.Clear();
-                var tool = ToolId;
 
 
 
-                if (tool == 60)
+                if (ToolId == 60)
                 {
                     Display = true;
                     Categories.Add(new CategoryItem
@@ -546,7 +544,6 @@ namespace Document_Viewer.ViewModels
             try
             {
                 FileTypes.Clear();
-                var tool = ToolId;
 
 
                  AddPDFOnly(); 
@@ -1033,9 +1030,9 @@ namespace Document_Viewer.ViewModels
                         MessageBoxImage.Information);
                     return;
                 }
-                using var dialog = new folderbrowseer.FolderBrowserDialog();
+                using var dialog = new System.Windows.Forms.FolderBrowserDialog();
 
-                if (dialog.ShowDialog() != folderbrowseer.DialogResult.OK)
+                if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                     return;
 
                 var files = Directory.EnumerateFiles(

@@ -251,13 +251,13 @@ namespace Document_Viewer.ViewModels
                 if (parentWindow != null)
                 {
                     parentWindow.IsEnabled = false;
-                    DisableWindowButtons((Window)parentWindow);
+                    DisableWindowButtons(parentWindow);
                 }
                 progressWindow.Closed += (s, e) =>
                 {
                     if (parentWindow != null)
                     {
-                        EnableWindowButtons((Window)parentWindow);
+                        EnableWindowButtons(parentWindow);
                         parentWindow.IsEnabled = true;
                         parentWindow.Activate();
                     }

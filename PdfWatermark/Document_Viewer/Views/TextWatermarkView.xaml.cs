@@ -13,8 +13,7 @@ namespace Document_Viewer.Views
             try
             {
                 InitializeComponent();
-                TextWatermarkViewModel txtWatermarviewModel = new TextWatermarkViewModel();
-                this.DataContext = txtWatermarviewModel;
+                this.DataContext = new TextWatermarkViewModel();
             }
             catch { }
 
