@@ -173,7 +173,7 @@ namespace Document_Viewer.Views
                 PreviewBrowser.ObjectForScripting = new PreviewScriptBridge(this);
                 SuppressScriptErrors(PreviewBrowser);
 
-                Loaded += MainWindow_Loaded;
+                Loaded += ViewerPage_Loaded;
             }
             catch
             {
@@ -226,7 +226,7 @@ namespace Document_Viewer.Views
             }
         }
 
-        private async void MainWindow_Loaded(object sender, RoutedEventArgs e)
+        private async void ViewerPage_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -239,7 +239,7 @@ namespace Document_Viewer.Views
             }
             catch (Exception ex)
             {
-                _logger.WriteLog($"MainWindow_Loaded Exception: {ex}");
+                _logger.WriteLog($"ViewerPage_Loaded Exception: {ex}");
             }
         }
 
