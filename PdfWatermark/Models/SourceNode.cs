@@ -1,5 +1,6 @@
 using DocumentOprations.ViewModels;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Runtime.CompilerServices;
 
 namespace Document_Viewer.Models
@@ -12,6 +13,11 @@ namespace Document_Viewer.Models
         private bool _isExpanded = true;
         private bool _isSelected;
         private ObservableCollection<SourceNode> _children = new ObservableCollection<SourceNode>();
+
+        public SourceNode()
+        {
+            _children.CollectionChanged += Children_CollectionChanged;
+        }
 
         public string Name
         {
@@ -61,7 +67,18 @@ namespace Document_Viewer.Models
         public ObservableCollection<SourceNode> Children
         {
             get => _children;
-            set => SetProperty(ref _children, value);
+            set
+            {
+                _children.CollectionChanged -= Children_CollectionChanged;
+                SetProperty(ref _children, value);
+                _children.CollectionChanged += Children_CollectionChanged;
+                UpdateDisplayName();
+            }
+        }
+
+        private void Children_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
+        {
+            UpdateDisplayName();
         }
 
         private void UpdateDisplayName()

@@ -270,11 +270,16 @@ p{{color:#555;}}
 
         private void DisposeLazyDocState()
         {
-            try { _activePdfDoc?.Dispose(); }
-            catch
+            Aspose.Pdf.Document? pdfDoc = _activePdfDoc;
+            _lazyPageLock.WaitAsync().ContinueWith(t =>
             {
-                _logger.WriteLog("DisposeLazyDocState Error: Failed to dispose active PDF document.");
-            }
+                try { pdfDoc?.Dispose(); }
+                catch
+                {
+                    _logger.WriteLog("DisposeLazyDocState Error: Failed to dispose active PDF document.");
+                }
+                _lazyPageLock.Release();
+            });
             _activePdfDoc = null;
 
             _lazyPageCursor = 0;
@@ -301,6 +306,7 @@ p{{color:#555;}}
             string password = fileItem.Password;
             System.IO.FileInfo fi = new System.IO.FileInfo(path);
             string detectedExt = await Task.Run(() => Services.MimeDetectionService.DetectFileExtension(path));
+            if (token.IsCancellationRequested) return;
             string ext = !string.IsNullOrEmpty(detectedExt) ? detectedExt.TrimStart('.').ToLowerInvariant() : Path.GetExtension(path)?.TrimStart('.').ToLowerInvariant() ?? string.Empty;
             if (!_supportedExtensions.Contains(ext))
             {
@@ -446,7 +452,7 @@ p{{color:#555;}}
             catch (Exception ex)
             {
                 _logger.WriteLog($"RenderNextPdfPageBatchAsync Error: {ex}");
-                return "";
+                throw;
             }
             finally
             {

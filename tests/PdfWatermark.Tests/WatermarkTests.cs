@@ -107,6 +107,16 @@ namespace PdfWatermark.Tests
         }
 
         [Fact]
+        public void BoldItalicMakesTheTextBothBoldAndItalic()
+        {
+            _editor.TextWatermarkViewModel.FontStyle = "Bold Italic";
+            GenerateText("XYZ", "All Pages", false, Item(_files.MakePdf("report.pdf", 1)));
+
+            using var document = UglyToad.PdfPig.PdfDocument.Open(Path.Combine(_files.Output, "report.pdf"));
+            Assert.Matches("Bold(Italic|Oblique)", document.GetPage(1).Letters.First(l => l.Value == "X").FontName);
+        }
+
+        [Fact]
         public void TheWatermarkSitsAtTheChosenDistanceFromTheChosenEdges()
         {
             var text = _editor.TextWatermarkViewModel;

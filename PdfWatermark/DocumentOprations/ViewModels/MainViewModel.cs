@@ -267,6 +267,8 @@ namespace DocumentOprations.ViewModels
 
                 foreach (var file in selected)
                     File.Remove(file);
+                UpdateIsAllSelectedState();
+                UpdateSelectedPaths();
             }
             catch (Exception ex)
             {
@@ -280,6 +282,8 @@ namespace DocumentOprations.ViewModels
         private void RemoveAllFiles()
         {
             File.Clear();
+            UpdateIsAllSelectedState();
+            UpdateSelectedPaths();
         }
 
         private void UpdateIsAllSelectedState()

@@ -65,6 +65,7 @@ namespace Document_Viewer.Services
                 }
 
                 await File.AppendAllTextAsync(PersistentLogFile, sb.ToString());
+                _entries.Clear();
 
                 return PersistentLogFile;
             }

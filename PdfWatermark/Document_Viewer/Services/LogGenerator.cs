@@ -36,7 +36,7 @@ namespace Document_Viewer.Services
 
                 if (string.IsNullOrEmpty(CurrentFilePath))
                 {
-                    string FileName = string.Join(m_FileName, DateTime.Now.ToString("yyyyMMdd_HHmmss"), ".txt");
+                    string FileName = string.Concat(m_FileName, DateTime.Now.ToString("yyyyMMdd_HHmmss"), ".txt");
 
                     CurrentFilePath = PathHelper.GetLogFilePath(FileName);
                 }
@@ -50,7 +50,7 @@ namespace Document_Viewer.Services
 
                 if (fi.Length > m_MaxFileSize)
                 {
-                    string FileName = string.Join(m_FileName, DateTime.Now.ToString("yyyyMMdd_HHmmss"), ".txt");
+                    string FileName = string.Concat(m_FileName, DateTime.Now.ToString("yyyyMMdd_HHmmss"), ".txt");
 
                     CurrentFilePath = PathHelper.GetLogFilePath(FileName);
                 }

@@ -55,7 +55,7 @@ namespace Document_Viewer.ViewModels
         public static bool IsLegacySupported(string sourceExtension, string targetExtension)
         {
             if (!_legacyMap.TryGetValue(sourceExtension, out var targets)) return false;
-            return targets.Contains(targetExtension);
+            return targets.Contains(targetExtension, StringComparer.OrdinalIgnoreCase);
         }
 
         // ── Legacy matrix (kept for backward-compat checks against old callers) ──

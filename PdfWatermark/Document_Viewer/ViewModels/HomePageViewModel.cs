@@ -933,7 +933,7 @@ namespace Document_Viewer.ViewModels
                 {
                     case ".pdf":
                         {
-                            var doc = new Aspose.Pdf.Document(filePath, password);
+                            using var doc = new Aspose.Pdf.Document(filePath, password);
 
                             return doc.Pages.Count > 0;
                         }
@@ -1038,7 +1038,7 @@ namespace Document_Viewer.ViewModels
                 var files = Directory.EnumerateFiles(
                                  dialog.SelectedPath,
                                  "*.*",
-                                 SearchOption.AllDirectories).Where(IsSupportedFile).ToList();
+                                 new EnumerationOptions { RecurseSubdirectories = true, IgnoreInaccessible = true, AttributesToSkip = 0 }).Where(IsSupportedFile).ToList();
 
                 if (files.Count == 0)
                 {
@@ -1121,7 +1121,7 @@ namespace Document_Viewer.ViewModels
 
         private async void OpenMainWindow()
         {
-            if (SelectedFiles.Count == 0)
+            if (!SelectedFiles.Any(x => x != null && x.IsSelected))
             {
                 MessageBox.Show("Please select at least one file to continue.", ApplicationConfig.GetObject.GetToolObject().GetToolName(),
                     MessageBoxButton.OK,

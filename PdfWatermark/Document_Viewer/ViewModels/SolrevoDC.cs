@@ -169,10 +169,10 @@ namespace Document_Viewer.ViewModels
         {
             try
             {
+                _logger = new LogGenerator("DocumentConverter");
                 m_licenseController = new LicenseController(ApplicationConfig.GetObject.GetToolObject().GetToolIndex(), ApplicationConfig.GetObject.GetToolObject().GetToolName());
                 LicenseStateNotifier.LicenseChanged += RefreshLicenseStatus;
                 m_ToolVersion = m_licenseController.GetLicenceStatus(15);
-                _logger = new LogGenerator("DocumentConverter");
                 _logger.WriteLog("Received tool licence status ");
                 SelectedFiles = files;
                 HookFileSelectionChanged();

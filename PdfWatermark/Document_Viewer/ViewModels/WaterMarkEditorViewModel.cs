@@ -107,11 +107,11 @@ namespace Document_Viewer.ViewModels
         {
             try
             {
+                logger = new LogGenerator("WaterMarkEditor");
                 m_licenseController = new LicenseController(ApplicationConfig.GetObject.GetToolObject().GetToolIndex(), ApplicationConfig.GetObject.GetToolObject().GetToolName());
                 LicenseStateNotifier.LicenseChanged += RefreshLicenseStatus;
                 m_ToolVersion = m_licenseController.GetLicenceStatus(15);
                 _selectedFiles = selectedFiles ?? new ObservableCollection<FileItem>();
-                logger = new LogGenerator("WaterMarkEditor");
                 _outputFolder = outputFolder;
                 TextWatermarkViewModel = new TextWatermarkViewModel();
                 ImageWaterMarkViewModel = new ImageWaterMarkViewModel();
@@ -754,7 +754,7 @@ namespace Document_Viewer.ViewModels
                         textState.FontStyle = FontStyles.Italic;
                         break;
                     case "Bold Italic":
-                        textState.FontStyle = FontStyles.Bold;
+                        textState.FontStyle = FontStyles.Bold | FontStyles.Italic;
                         break;
                     case "Underline":
                         textState.FontStyle = FontStyles.Regular;

@@ -18,6 +18,7 @@ namespace Document_Viewer.Views
         {
             InitializeComponent();
             DataContext = new DocumentConvertervm(files);
+            Closed += (s, e) => LicenseStateNotifier.LicenseChanged -= ((DocumentConvertervm)DataContext).RefreshLicenseStatus;
             _logger = new LogGenerator("DocumentConverter");
         }
         private void FileItem_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -40,6 +40,10 @@ namespace Document_Viewer.Views
                         e.Handled = true;
                     }
                 }
+                else
+                {
+                    e.Handled = true;
+                }
             }
 
 

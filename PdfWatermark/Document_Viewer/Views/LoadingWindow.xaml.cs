@@ -32,6 +32,15 @@ namespace Document_Viewer.Views
             }
         }
 
+        protected override void OnClosed(EventArgs e)
+        {
+            if (Owner != null)
+            {
+                Owner.StateChanged -= Owner_StateChanged;
+            }
+            base.OnClosed(e);
+        }
+
         private void Owner_StateChanged(object sender, EventArgs e)
         {
             try

@@ -22,7 +22,11 @@ namespace Document_Viewer.Views
 
                 OpenPage(GetHomeObject.HomeViewObject);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error opening window: " + ex.Message, "Error",
+                                MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         public void OpenPage(UserControl page)

@@ -32,9 +32,9 @@ namespace Document_Viewer.Views
         {
             try
             {
+                _cts = new CancellationTokenSource();
                 InitializeComponent();
 
-                _cts = new CancellationTokenSource();
                 _outputFolder = outputFolder;
 
                 OutputPathText.Text = outputFolder;

@@ -1,6 +1,7 @@
 using Document_Viewer.ViewModels;
 using System;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
@@ -15,7 +16,11 @@ namespace Document_Viewer.Views
                 InitializeComponent();
                 this.DataContext = new TextWatermarkViewModel();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error opening text watermark: " + ex.Message, "Error",
+                                MessageBoxButton.OK, MessageBoxImage.Error);
+            }
 
         }
 
@@ -64,6 +69,10 @@ namespace Document_Viewer.Views
                 {
                     e.Handled = true;
                 }
+            }
+            else
+            {
+                e.Handled = true;
             }
         }
         private void NumericTextBox_PreviewTextInput_degree(

@@ -155,19 +155,19 @@ namespace Document_Viewer.Views
         {
             try
             {
+                _logger = new LogGenerator("mainwindow");
                 _outputFolder = outputFolder;
                 InitializeComponent();
                 m_licenseController = new LicenseController(
                     ApplicationConfig.GetObject.GetToolObject().GetToolIndex(),
                     ApplicationConfig.GetObject.GetToolObject().GetToolName());
 
-                _logger = new LogGenerator("mainwindow");
                 _logger.WriteLog("[INFO]:Application Started");
 
                 Files = files ?? Models.AppSessionState.SelectedFiles ?? new ObservableCollection<FileItem>();
                 Models.AppSessionState.SelectedFiles = Files;
                 m_ToolVersion = LicenseHelper.GetCurrentToolVersion(15);
-                DataContext = new DocumentOprations.ViewModels.MainViewModel(files, m_ToolVersion, outputFolder);
+                DataContext = new DocumentOprations.ViewModels.MainViewModel(Files, m_ToolVersion, outputFolder);
 
                 PreviewBrowser.LoadCompleted += PreviewBrowser_LoadCompleted;
                 PreviewBrowser.ObjectForScripting = new PreviewScriptBridge(this);
@@ -515,7 +515,7 @@ html, body {{
                 await Dispatcher.InvokeAsync(async () =>
                 {
                     await LoadPdfPreviewLazyAsync(pdfPath, token, password);
-                });
+                }).Task.Unwrap();
 
                 PreviewPlaceholder.Visibility = Visibility.Collapsed;
             }
@@ -2230,13 +2230,23 @@ html,body { margin:0; padding:0; background:#eef1f6; font-family:'Segoe UI', Ari
                 }
                 catch { }
 
-                try
+                Aspose.Pdf.Document? pdfDoc = _activePdfDoc;
+                _lazyPageLock.WaitAsync().ContinueWith(t =>
                 {
-                    _activePdfDoc?.Dispose();
-                }
-                catch { }
+                    try
+                    {
+                        pdfDoc?.Dispose();
+                    }
+                    catch { }
+                    _lazyPageLock.Release();
+                });
                 _activePdfDoc = null;
 
+                try
+                {
+                    _activeXpsDoc?.Close();
+                }
+                catch { }
                 _activeXpsDoc = null;
                 _xpsSequence = null;
 
